@@ -190,6 +190,45 @@ namespace OBBEBEX.Sesam.Sif.Graph
         }
 
         /// <summary>
+        /// Builds the rooted level structure of the graph: level k, stored under key k, holds the
+        /// nodes first reached at distance k from the root, so level 0 is the root alone. Only the
+        /// root's connected part is reached.
+        /// </summary>
+        /// <param name="root">the root node</param>
+        /// <returns>the rooted level structure</returns>
+        public AdjacencyStructure BuildRootedLevelStructure(int root)
+        {
+            var rootedLevelStructure = new AdjacencyStructure();
+            var isReached = new HashSet<int> { root };
+            var level = new List<int> { root };
+            while (level.Count > 0)
+            {
+                rootedLevelStructure._adjacencyStructureList.Add(rootedLevelStructure.NumberOfVertices, level);
+                if (level.Count > rootedLevelStructure.MaximalWidthOfLevelStructure)
+                {
+                    rootedLevelStructure.MaximalWidthOfLevelStructure = level.Count;
+                }
+
+                // The next level holds the neighbours of this level that no earlier level reached.
+                var nextLevel = new List<int>();
+                foreach (var node in level)
+                {
+                    foreach (var neighbour in GetListOfNeighbours(node))
+                    {
+                        if (isReached.Add(neighbour))
+                        {
+                            nextLevel.Add(neighbour);
+                        }
+                    }
+                }
+
+                level = nextLevel;
+            }
+
+            return rootedLevelStructure;
+        }
+
+        /// <summary>
         /// Builds the adjacency structure from the node element connectivity description together
         /// with the element node connectivity. This is the way to construct an undirected graph.
         /// </summary>
@@ -249,9 +288,9 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 // order.
                 neighboursOfNode.Sort();
 
-                // store the neighbours of the node
+                // store the neighbours of the node n under key n - 1, where the readers look
                 nNzA += neighboursOfNode.Count;
-                _adjacencyStructureList.Add(nodeElementPair.Key, neighboursOfNode);
+                _adjacencyStructureList.Add(nodeElementPair.Key - 1, neighboursOfNode);
             }
 
             // The sum of all list lengths, including self entries when StoreDiag is set.

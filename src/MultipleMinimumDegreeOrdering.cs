@@ -10,6 +10,7 @@
  * after their representatives and builds both permutation directions.
  */
 using System;
+using System.Collections.Generic;
 
 namespace OBBEBEX.Sesam.Sif.Graph
 {
@@ -961,7 +962,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
             var lenadj = 1;
 
             // Each enumerated row is one vertex.
-            foreach (var nneigh in aFullGraph)
+            foreach (KeyValuePair<int, List<int>> nneigh in aFullGraph)
             {
                 //// get the node index and figure out how to index the adjacency structure
                 rowIndex++;
@@ -974,7 +975,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 xadj[rowIndex] = lenadj;
 
                 //// loop over the entries of one line of the lower triangle of the matrix (nneigh)
-                foreach (var neighbourThis in nneigh)
+                foreach (var neighbourThis in nneigh.Value)
                 {
                     //// don't include diagonal terms
                     if (neighbourThis == rowIndex) continue;

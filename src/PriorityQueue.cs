@@ -21,7 +21,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
 
             Comparer<Int32> comparerElement1 = Comparer<Int32>.Create((a, b) => b.CompareTo(a));
             Comparer<Int32> comparerElement2 = Comparer<Int32>.Create((a, b) => a.CompareTo(b));
-            theQueue = new SortedLexicon<Int32, Int32>(comparerElement1, comparerElement1);
+            theQueue = new SortedLexicon<Int32, Int32>(comparerElement1, comparerElement2);
         }
 
         public ComparablePair<Int32> Dequeue()

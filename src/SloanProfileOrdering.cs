@@ -7,6 +7,7 @@
  * positions.
  */
 using System;
+using System.Collections.Generic;
 
 namespace OBBEBEX.Sesam.Sif.Graph
 {
@@ -49,11 +50,11 @@ namespace OBBEBEX.Sesam.Sif.Graph
             // The k-th level enumerated (counting from 1) gets base value GetNumberOfLevels() - k,
             // and each vertex starts at that base minus twice its degree. With four levels, a
             // degree-3 vertex in the second level starts at 4 - 2 - 6 = -4.
-            foreach (var level in aRootedLevelsStructure)
+            foreach (KeyValuePair<int, List<int>> level in aRootedLevelsStructure)
             {
                 --recentlyNumbered;
 
-                foreach (var thisVertex in level)
+                foreach (var thisVertex in level.Value)
                 {
                     permOfLevelStruct.Permutation[thisVertex] = recentlyNumbered - 2 * aFullGraph.GetDegreeOfNode(thisVertex);
                     permOfLevelStruct.InversePermutation[thisVertex] = -2;
