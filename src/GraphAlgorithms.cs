@@ -36,7 +36,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 rootedLevelStructure = aFullGraph.BuildRootedLevelStructure(secondCandidateNode);
                 var newNumberOfLevels = rootedLevelStructure.GetNumberOfLevels();
                 // Both branches leave the loop, so at most one candidate is tried after the first.
-                if (newNumberOfLevels < oldNumberOfLevels)
+                if (newNumberOfLevels > oldNumberOfLevels)
                 {
                     firstCandidateNode = secondCandidateNode;
                     oldNumberOfLevels = newNumberOfLevels;

@@ -825,6 +825,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
 	        // "Count" contribution of row "node" in "The Computer Solution of Sparse Linear
 	        // Systems of Equations", by J.R. Gilbert, C. Moler, and R. Schreiber, SIAM
 	        // J. Matrix Anal. Appl., to appear, as Chapter 5.
+	        int uLevel = 0;
 	        for (int node = 1; node < numberOfNodes + 1; node++)
 	        {
 		        int root = 0;
@@ -896,10 +897,9 @@ namespace OBBEBEX.Sesam.Sif.Graph
 		        }
 
 		        int pp = anOrdering.Parent[node];
-		        int uLevel = 0;
-		        // A node stays its own representative when it opened a new subtree or has two or
-		        // more children. Otherwise index 0 takes the write, and node stays linked into its
-		        // parent's set.
+		        // A node becomes the representative when it opened a new subtree or has two or
+		        // more children. Otherwise the last representative, that of node's one child in a
+		        // postorder, stays, and node joins its set.
 		        if (root == 1 || nchild[node] >= 2)
 		        {
 			        uLevel = node;

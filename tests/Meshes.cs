@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace OBBEBEX.Sesam.Sif.Graph.Tests
 {
@@ -38,6 +40,22 @@ namespace OBBEBEX.Sesam.Sif.Graph.Tests
             }
 
             return elementNode;
+        }
+
+        /// <summary>
+        /// The same mesh with its nodes 1..numberOfNodes renumbered by a seeded shuffle.
+        /// </summary>
+        public static Adjacency Shuffled(Adjacency elementNode, int numberOfNodes, int seed)
+        {
+            var random = new Random(seed);
+            var newNumbers = Enumerable.Range(1, numberOfNodes).OrderBy(node => random.Next()).ToArray();
+            var shuffled = new Adjacency();
+            foreach (var element in elementNode)
+            {
+                shuffled.Add(element.Key, new Vertex(element.Key, element.Value.Neighbours.Select(node => newNumbers[node - 1])));
+            }
+
+            return shuffled;
         }
 
         /// <summary>
