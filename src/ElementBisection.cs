@@ -261,10 +261,13 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         else
                         {
                             // On deeper levels the subtree is found through the marker, which
-                            // holds the subtree root for nodes added earlier; a node never reached
-                            // stays 0 and yields no subtree.
+                            // holds the subtree root for nodes added earlier; a node that no
+                            // subtree reached stays 0, belongs to no subtree and is skipped.
                             subTreeRoot = marker[node];
-                            RSubTrees.TryGetValue(subTreeRoot, out SBNodesStore);
+                            if (!RSubTrees.TryGetValue(subTreeRoot, out SBNodesStore))
+                            {
+                                continue;
+                            }
                         }
 
                         // At most one unassigned neighbour is taken per node per pass, because of
@@ -345,7 +348,10 @@ namespace OBBEBEX.Sesam.Sif.Graph
                             // Deeper B nodes find their subtree through the root stored in their
                             // marker.
                             subTreeRoot = marker[node];
-                            RSubTrees.TryGetValue(subTreeRoot, out bSetNodes);
+                            if (!RSubTrees.TryGetValue(subTreeRoot, out bSetNodes))
+                            {
+                                continue;
+                            }
                         }
 
                         // for each neighbour node of node trying to add them
