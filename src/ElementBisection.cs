@@ -417,6 +417,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
             }
 
             // the nodes of the levels below the choosen level are unassigned A nodes
+            NumberOfUnAssignedNodesInAInReachSetR = 0;
             for (var level = choosenLevel - 1; level > 0; level--)
             {
                 NumberOfUnAssignedNodesInAInReachSetR += RootedLevelStructure.GetListOfNeighbours(level).Count;

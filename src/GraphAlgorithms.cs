@@ -104,14 +104,14 @@ namespace OBBEBEX.Sesam.Sif.Graph
 
                     rootedLevelStructure = aFullGraph.BuildRootedLevelStructure(secondaryCandidateNode);
                     var newWidth = rootedLevelStructure.MaximalWidthOfLevelStructure;
-                    // Candidates whose widest level is not strictly narrower are discarded.
-                    if (newWidth >= oldWidth)
+                    // Candidates that are neither deeper nor strictly narrower are discarded.
+                    if (newWidth >= oldWidth && rootedLevelStructure.GetNumberOfLevels() <= oldNumberOfLevels)
                     {
                         continue;
                     }
 
                     var newNumberOfLevels = rootedLevelStructure.GetNumberOfLevels();
-                    // A deeper narrower structure replaces the start node and restarts the scan
+                    // A deeper structure replaces the start node and restarts the scan
                     // from its last level.
                     if (oldNumberOfLevels < newNumberOfLevels)
                     {

@@ -985,10 +985,10 @@ namespace OBBEBEX.Sesam.Sif.Graph
 			        // postorder.
 			        inversePostorder[node] = ++ninv;
 			        // Moves to the next sibling. If there is none, the father is taken off the
-			        // stack and numbered next.
+			        // stack and numbered next; the roots are siblings, so the next tree follows.
 			        node = aBinaryRepresentation.InversePermutation[node];
-		        } while (node < 1);
-	        } while (st.Count >= 1);
+		        } while (node < 1 && st.Count >= 1);
+	        } while (ninv < numberOfNodes);
 
 	        // InversePermutation is reused here to store the parents under the new numbering. The
 	        // parent of a root stays 0.

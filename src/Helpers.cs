@@ -338,10 +338,10 @@ namespace OBBEBEX.Sesam.Sif.Graph
             }
 
             // For n of 1 or less no swap happens.
-            for (int lena = n - 1; lena > 0; lena--)
+            for (int lena = n; lena > 1; lena--)
             {
                 //RNG is used to permute the identity mapping
-                int lenb = random.Next(1, n + 1);
+                int lenb = random.Next(1, lena + 1);
                 int scn = arr[lenb];
                 arr[lenb] = arr[lena];
                 arr[lena] = scn;

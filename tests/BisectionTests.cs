@@ -7,11 +7,17 @@ namespace OBBEBEX.Sesam.Sif.Graph.Tests
     public class BisectionTests
     {
         [Theory]
-        [InlineData(3, 20)]
-        [InlineData(6, 6)]
-        public void ElementBisectionPutsEveryElementOnOneOfTwoSides(int columns, int rows)
+        [InlineData(3, 20, false)]
+        [InlineData(6, 6, false)]
+        [InlineData(2, 9, true)]
+        public void ElementBisectionPutsEveryElementOnOneOfTwoSides(int columns, int rows, bool shuffled)
         {
+            // Shuffled, the strip leaves nodes beyond the first B level that no subtree reached.
             var elementNode = Meshes.Quads(columns, rows);
+            if (shuffled)
+            {
+                elementNode = Meshes.Shuffled(elementNode, (columns + 1) * (rows + 1), 1);
+            }
 
             var sides = new ElementBisection().ComputeAnElementBisectionRandom(ref elementNode);
 

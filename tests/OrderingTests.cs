@@ -16,7 +16,7 @@ namespace OBBEBEX.Sesam.Sif.Graph.Tests
         }
 
         [Fact]
-        public void PseudoDiameterMovesToADeeperNarrowerStartAndRecordsANarrowerEnd()
+        public void PseudoDiameterMovesToADeeperStartAndRecordsANarrowerEnd()
         {
             // Node 1 hangs off the middle of a path 3..7 that ends in triangles {2, 3, 9} and
             // {7, 8, 10}: from 1 the levels are 5, width 4; from 2 (or 9) 7, width 2; from 8 (or
@@ -37,6 +37,14 @@ namespace OBBEBEX.Sesam.Sif.Graph.Tests
 
             Assert.Equal(1, start);
             Assert.Equal(8, end);
+
+            // Node 1 hangs off the middle of a path 3, 4, 2, 5, 6: from 1 there are 4 levels of
+            // width 2, from the last-level node 3 five levels, as wide, so 3 becomes the start.
+            var path = Meshes.Graph(Meshes.Elements(new[] { 3, 4 }, new[] { 4, 2 }, new[] { 2, 5 }, new[] { 5, 6 }, new[] { 1, 2 }));
+
+            GraphAlgorithms.FindAPseudoDiameterInAGraph(out start, out _, ref path);
+
+            Assert.Equal(3, start);
         }
 
         [Fact]
@@ -96,7 +104,10 @@ namespace OBBEBEX.Sesam.Sif.Graph.Tests
         [InlineData(false)]
         public void EliminationTreeParentIsTheFirstLaterRowOfTheColumn(bool makePostorder)
         {
-            var graph = Meshes.Graph(Meshes.Quads(5, 4));
+            // A 5 x 4 grid and a triangle apart from it, so the tree has two roots.
+            var elementNode = Meshes.Quads(5, 4);
+            elementNode.Add(21, new Vertex(21, new[] { 31, 32, 33 }));
+            var graph = Meshes.Graph(elementNode);
             var ordering = MultipleMinimumDegreeOrdering.ComputeAMinimumDegreeOrdering(ref graph);
 
             GraphAlgorithmsSparse.ComputeTheEliminationTree(ref ordering, ref graph, makePostorder);
