@@ -104,13 +104,13 @@ namespace OBBEBEX.Sesam.Sif.Graph
 
                     rootedLevelStructure = aFullGraph.BuildRootedLevelStructure(secondaryCandidateNode);
                     var newWidth = rootedLevelStructure.MaximalWidthOfLevelStructure;
+                    var newNumberOfLevels = rootedLevelStructure.GetNumberOfLevels();
                     // Candidates that are neither deeper nor strictly narrower are discarded.
-                    if (newWidth >= oldWidth && rootedLevelStructure.GetNumberOfLevels() <= oldNumberOfLevels)
+                    if (newWidth >= oldWidth && newNumberOfLevels <= oldNumberOfLevels)
                     {
                         continue;
                     }
 
-                    var newNumberOfLevels = rootedLevelStructure.GetNumberOfLevels();
                     // A deeper structure replaces the start node and restarts the scan
                     // from its last level.
                     if (oldNumberOfLevels < newNumberOfLevels)
