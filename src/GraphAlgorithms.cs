@@ -69,9 +69,6 @@ namespace OBBEBEX.Sesam.Sif.Graph
             var rootedLevelStructure = aFullGraph.BuildRootedLevelStructure(aStartNode);
             var oldNumberOfLevels = rootedLevelStructure.GetNumberOfLevels();
             var oldWidth = rootedLevelStructure.MaximalWidthOfLevelStructure;
-            // isLocked is sized from 1 with slot 0 marked -1 but is otherwise unused here.
-            var isLocked = new int[aFullGraph.NumberOfVertices + 1];
-            isLocked[0] = -1;
             var aStartEndNodeVisitedStatus = true;
 
             while (aStartEndNodeVisitedStatus)

@@ -932,16 +932,14 @@ namespace OBBEBEX.Sesam.Sif.Graph
 	        {
 		        // Composes the two maps: each node's old position is sent through the postorder to
 		        // get its new position.
-		        int elim = anOrdering.InversePermutation[i];
-		        anOrdering.InversePermutation[i] = inversePostorder[elim];
+		        anOrdering.InversePermutation[i] = inversePostorder[anOrdering.InversePermutation[i]];
 	        }
 
 	        // Permutation is rebuilt as the exact inverse of the new InversePermutation, so the
 	        // two stay consistent.
 	        for (int j = 1; j < anOrdering.NumberOfVertices + 1; j++)
 	        {
-		        int elim2 = anOrdering.InversePermutation[j];
-		        anOrdering.Permutation[elim2] = j;
+		        anOrdering.Permutation[anOrdering.InversePermutation[j]] = j;
 	        }
         }
 

@@ -291,7 +291,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
 
             // Returned as a double although it is a whole count; separator lists keys in
             // enumeration order.
-            return System.Convert.ToDouble(b);
+            return b;
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                     b++;
             }
 
-            return System.Convert.ToDouble(b);
+            return b;
         }
 
         /// <summary>
@@ -363,7 +363,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
             int difference = System.Math.Abs(numberOfElements / 2 - numberOfNodesInA);
             // The result is 1.0 for a perfect split. Zero elements give double division by zero,
             // which yields NaN or infinity rather than an exception.
-            return 1.0 + System.Convert.ToDouble(difference) / System.Convert.ToDouble(numberOfElements);
+            return 1.0 + System.Convert.ToDouble(difference) / numberOfElements;
         }
     }
 }

@@ -688,7 +688,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         if (newXadjMDNode >= lastArc)
                         {
                             //// xadj overflow, use old one, beware tightened
-                            var mvDegreeRef = unchecked((adj[lastArc]) * (-1));
+                            var mvDegreeRef = -adj[lastArc];
                             structureNode = mvDegreeRef;
                             newXadjMDNode = xadj[mvDegreeRef];
                             lastArc = xadj[mvDegreeRef + 1] - 1;
@@ -763,11 +763,9 @@ namespace OBBEBEX.Sesam.Sif.Graph
                     //// update this nodes inverse permutation to include the parent of the node
                     if (degree > 0) aMinimumDegreeOrdering.InversePermutation[degree] = invParent;
 
-                    var degreeRef = unchecked(degree * (-1));
-
                     //// parent is a very insightful component that can help with sparse matrices...
                     //// thats so cool!
-                    if (degree < 0) aMinimumDegreeOrdering.Parent[degreeRef] = invParent;
+                    if (degree < 0) aMinimumDegreeOrdering.Parent[-degree] = invParent;
                 }
 
                 //// traverse an element of the second boundary
@@ -857,12 +855,10 @@ namespace OBBEBEX.Sesam.Sif.Graph
         {
             for (var thisVertex = 1; thisVertex < aMinimumDegreeOrdering.NumberOfVertices + 1; thisVertex++)
             {
-                var permutation = scratch.Permutation[thisVertex];
-
                 // InversePermutation holds -number for principal vertices and -representative for
                 // absorbed ones. Negating it for principal vertices gives positive numbers and
                 // leaves absorbed ones negative.
-                aMinimumDegreeOrdering.Permutation[thisVertex] = permutation < 1 ? aMinimumDegreeOrdering.InversePermutation[thisVertex] : -aMinimumDegreeOrdering.InversePermutation[thisVertex];
+                aMinimumDegreeOrdering.Permutation[thisVertex] = scratch.Permutation[thisVertex] < 1 ? aMinimumDegreeOrdering.InversePermutation[thisVertex] : -aMinimumDegreeOrdering.InversePermutation[thisVertex];
             }
 
             for (var thisVertex = 1; thisVertex < aMinimumDegreeOrdering.NumberOfVertices + 1; thisVertex++)

@@ -105,8 +105,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
         /// </summary>
         public T Peek()
         {
-            var frontItem = data[0];
-            return frontItem;
+            return data[0];
         }
 
         public Int32 Count() => data.Count;
