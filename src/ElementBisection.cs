@@ -72,13 +72,13 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 // in ZlongStore.
                 int ind = -1;
                 // check which side it marks and therefore record for storing the nodes by the markers
-                if (marker[RSubTreesElement.Key] == -1)
+                if (marker[RSubTreesElement.Key] == Partition.rootInA)
                 {
-                    ind = 1;
+                    ind = Partition.nodeInA;
                 }
-                else if (marker[RSubTreesElement.Key] == -2)
+                else if (marker[RSubTreesElement.Key] == Partition.rootInB)
                 {
-                    ind = 2;
+                    ind = Partition.nodeInB;
                 }
 
                 if (ind > -1) // only if ind is A or B side
@@ -105,7 +105,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 var isA = true;
                 foreach (var neighboursOfANode in pair.Value.Neighbours)
                 {
-                    if (ZlongStore[neighboursOfANode] == 2) // if one of the neighbours of vertex is in B interface
+                    if (ZlongStore[neighboursOfANode] == Partition.nodeInB) // if one of the neighbours of vertex is in B interface
                     {
                         isA = false;
                         break;
@@ -114,11 +114,11 @@ namespace OBBEBEX.Sesam.Sif.Graph
 
                 if (isA)
                 {
-                    interfaceSetMarker[pair.Key] = 1; // A
+                    interfaceSetMarker[pair.Key] = Partition.nodeInA;
                 }
                 else
                 {
-                    interfaceSetMarker[pair.Key] = 2; // B
+                    interfaceSetMarker[pair.Key] = Partition.nodeInB;
                 }
             }
 
@@ -216,7 +216,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
             {
                 foreach (var neighbourOfTheNode in G.GetListOfNeighbours(node))
                 {
-                    if (marker[neighbourOfTheNode] == -2) // where part = 2
+                    if (marker[neighbourOfTheNode] == Partition.rootInB)
                     {
                         edgesBetweenAB++;
                     }
@@ -274,7 +274,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         // the break below, so subtrees grow evenly.
                         foreach (var connectiveNodes in G.GetListOfNeighbours(node))
                         {
-                            if (marker[connectiveNodes] != 0)
+                            if (marker[connectiveNodes] != Partition.notAssigned)
                             {
                                 continue;
                             }
@@ -357,7 +357,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         // for each neighbour node of node trying to add them
                         foreach (var nodeIndex in G.GetListOfNeighbours(node))
                         {
-                            if (marker[nodeIndex] != 0)
+                            if (marker[nodeIndex] != Partition.notAssigned)
                             {
                                 continue;
                             }
@@ -407,13 +407,13 @@ namespace OBBEBEX.Sesam.Sif.Graph
             foreach (var ASideNodes in RootedLevelStructure.GetListOfNeighbours(choosenLevel))
             {
                 // the choosen nodes at the level below the middle level
-                marker[ASideNodes] = -1;
+                marker[ASideNodes] = Partition.rootInA;
             }
 
             foreach (var BSideNodes in RootedLevelStructure.GetListOfNeighbours(choosenLevel + 1))
             {
                 // the middle level nodes
-                marker[BSideNodes] = -2;
+                marker[BSideNodes] = Partition.rootInB;
             }
 
             // the nodes of the levels below the choosen level are unassigned A nodes

@@ -50,7 +50,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
             where = new int[numberOfElements + 1];
             for (var element = 1; element < where.Length; element++)
             {
-                where[element] = 1;
+                where[element] = Partition.nodeInA;
             }
 
             for (var count = 0; count < numberOfElements; count++)
@@ -70,9 +70,9 @@ namespace OBBEBEX.Sesam.Sif.Graph
                     var randomElement = randomPermutation[++startedFrom];
 
                     // Only elements still on side 1 move to side 2, so none is counted twice.
-                    if (where[randomElement] == 1)
+                    if (where[randomElement] == Partition.nodeInA)
                     {
-                        where[randomElement] = 2;
+                        where[randomElement] = Partition.nodeInB;
                         setA.Add(randomElement);
                         break;
                     }

@@ -248,7 +248,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
             // A.
             for (int i = 1; i < where.Length; i++)
             {
-                if (System.Math.Abs(where[i]) == 1)
+                if (System.Math.Abs(where[i]) == Partition.nodeInA)
                     a++;
             }
 
@@ -277,9 +277,9 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 int bmatch = 0;
                 foreach (var neighbourNode in node.Value.Neighbours)
                 {
-                    if (System.Math.Abs(where[neighbourNode]) == 1)
+                    if (System.Math.Abs(where[neighbourNode]) == Partition.nodeInA)
                         amatch++;
-                    else if (System.Math.Abs(where[neighbourNode]) == 2)
+                    else if (System.Math.Abs(where[neighbourNode]) == Partition.nodeInB)
                         bmatch++;
                 }
                 if (amatch > 0 && bmatch > 0)
@@ -312,9 +312,9 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 int bmatch = 0;
                 foreach (var neighbourNode in node.Value.Neighbours)// range-checked
                 {
-                    if (System.Math.Abs(where[neighbourNode]) == 1)
+                    if (System.Math.Abs(where[neighbourNode]) == Partition.nodeInA)
                         amatch++;
-                    else if (System.Math.Abs(where[neighbourNode]) == 2)
+                    else if (System.Math.Abs(where[neighbourNode]) == Partition.nodeInB)
                         bmatch++;
                 }
                 if (amatch > 0 && bmatch > 0)
