@@ -133,10 +133,10 @@ namespace OBBEBEX.Sesam.Sif.Graph
             // Each source vertex lists its neighbours; every neighbour becomes a key here with the
             // source index added as its neighbour, so element-to-node input yields node-to-element
             // output.
-            foreach (var vertices in inverseAdjacencyList._adjacencyList)
+            foreach (var source in inverseAdjacencyList._adjacencyList)
             {
-                var neighbour = vertices.Value.Index;
-                foreach (var vertex in vertices.Value.Neighbours)
+                var neighbour = source.Value.Index;
+                foreach (var vertex in source.Value.Neighbours)
                 {
                     if (_adjacencyList.TryGetValue(vertex, out var entry))
                     {
@@ -145,14 +145,14 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         entry.SetNeighbour = neighbour;
                         // The neighbour types of the source are copied onto the target, so a
                         // target collects the types of every source that reaches it.
-                        AddNeighbourType(entry, vertices.Value.NeighbourTypes);
+                        AddNeighbourType(entry, source.Value.NeighbourTypes);
                     }
                     else
                     {
                         // The first source to reach this vertex seeds it with that source as its
                         // first neighbour.
                         entry = new Vertex(vertex, neighbour);
-                        AddNeighbourType(entry, vertices.Value.NeighbourTypes);
+                        AddNeighbourType(entry, source.Value.NeighbourTypes);
                         _adjacencyList.Add(vertex, entry);
                     }
                 }

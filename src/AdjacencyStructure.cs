@@ -119,22 +119,22 @@ namespace OBBEBEX.Sesam.Sif.Graph
         {
             // NumberOfVertices + 1 exceeds any possible degree, so the first node examined always
             // becomes the candidate.
-            var firstCandidate = NumberOfVertices + 1;
-            var secondCandidate = -1;
+            var minimumDegree = NumberOfVertices + 1;
+            var minimumDegreeNode = -1;
             foreach (var node in aList)
             {
                 // The strict comparison keeps the earliest node in list order when several share
                 // the minimum degree; an empty list returns -1.
-                if (_adjacencyStructureList[node - 1].Count >= firstCandidate)
+                if (_adjacencyStructureList[node - 1].Count >= minimumDegree)
                 {
                     continue;
                 }
 
-                secondCandidate = node;
-                firstCandidate = _adjacencyStructureList[node - 1].Count;
+                minimumDegreeNode = node;
+                minimumDegree = _adjacencyStructureList[node - 1].Count;
             }
 
-            return secondCandidate;
+            return minimumDegreeNode;
         }
 
         /// <summary>
@@ -144,24 +144,24 @@ namespace OBBEBEX.Sesam.Sif.Graph
         public int FindANodeOfMinimumDegree()
         {
             // Same sentinel as above, one above any possible degree.
-            var firstCandidate = NumberOfVertices + 1;
-            var secondCandidate = -1;
+            var minimumDegree = NumberOfVertices + 1;
+            var minimumDegreeNode = -1;
             var index = 0;
             foreach (var element in _adjacencyStructureList)
             {
                 // The position is counted from one over ascending keys, so the returned value is
                 // the one-based position of the entry, not its key.
                 index++;
-                if (element.Value.Count >= firstCandidate)
+                if (element.Value.Count >= minimumDegree)
                 {
                     continue;
                 }
 
-                firstCandidate = element.Value.Count;
-                secondCandidate = index;
+                minimumDegree = element.Value.Count;
+                minimumDegreeNode = index;
             }
 
-            return secondCandidate;
+            return minimumDegreeNode;
         }
 
         /// <summary>
