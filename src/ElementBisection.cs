@@ -62,32 +62,32 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 out var RSubTreeSizes);
 
             // construct the A and B set partition
-            var ZlongStore = new int[NumberOfNodes + 1];
+            var sideOfNode = new int[NumberOfNodes + 1];
 
             // Only subtrees whose root is marked -1 or -2 are assigned to a side; the root and all
             // nodes in its subtree receive the same side.
             foreach (var RSubTreesElement in RSubTrees)
             {
                 // -1 means the marker did not identify a side and the subtree is left unassigned
-                // in ZlongStore.
-                int ind = -1;
+                // in sideOfNode.
+                int side = -1;
                 // check which side it marks and therefore record for storing the nodes by the markers
                 if (marker[RSubTreesElement.Key] == Partition.rootInA)
                 {
-                    ind = Partition.nodeInA;
+                    side = Partition.nodeInA;
                 }
                 else if (marker[RSubTreesElement.Key] == Partition.rootInB)
                 {
-                    ind = Partition.nodeInB;
+                    side = Partition.nodeInB;
                 }
 
-                if (ind > -1) // only if ind is A or B side
+                if (side > -1) // only if side is A or B
                 {
                     // keeping track of the A and B sides
-                    ZlongStore[RSubTreesElement.Key] = ind;
+                    sideOfNode[RSubTreesElement.Key] = side;
                     foreach (var connectiveNodes in RSubTreesElement.Value)
                     {
-                        ZlongStore[connectiveNodes] = ind;
+                        sideOfNode[connectiveNodes] = side;
                     }
                 }
             }
@@ -105,7 +105,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 var isA = true;
                 foreach (var neighboursOfANode in pair.Value.Neighbours)
                 {
-                    if (ZlongStore[neighboursOfANode] == Partition.nodeInB) // if one of the neighbours of vertex is in B interface
+                    if (sideOfNode[neighboursOfANode] == Partition.nodeInB) // if one of the neighbours of vertex is in B interface
                     {
                         isA = false;
                         break;
@@ -248,13 +248,13 @@ namespace OBBEBEX.Sesam.Sif.Graph
                     // reaches zero.
                     if (NumberOfUnAssignedNodesInAInReachSetR > 0)
                     {
-                        List<int> SBNodesStore = null;
+                        List<int> aSetNodes = null;
                         var subTreeRoot = 0;
 
                         // only at the choosenLevel a new subtree is started
                         if (startLevel == choosenLevel)
                         {
-                            SBNodesStore = new List<int>();
+                            aSetNodes = new List<int>();
                             // Nodes of the chosen level start their own subtree and are its root.
                             subTreeRoot = node;
                         }
@@ -264,7 +264,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                             // holds the subtree root for nodes added earlier; a node that no
                             // subtree reached stays 0, belongs to no subtree and is skipped.
                             subTreeRoot = marker[node];
-                            if (!RSubTrees.TryGetValue(subTreeRoot, out SBNodesStore))
+                            if (!RSubTrees.TryGetValue(subTreeRoot, out aSetNodes))
                             {
                                 continue;
                             }
@@ -279,7 +279,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                                 continue;
                             }
 
-                            SBNodesStore.Add(connectiveNodes);
+                            aSetNodes.Add(connectiveNodes);
                             // The marker now records the subtree root, which also makes the node
                             // count as assigned.
                             marker[connectiveNodes] = subTreeRoot;
@@ -292,7 +292,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         // levels can find it by its root.
                         if (startLevel == choosenLevel)
                         {
-                            RSubTrees.Add(subTreeRoot, SBNodesStore);
+                            RSubTrees.Add(subTreeRoot, aSetNodes);
                         }
                     }
                     else

@@ -35,7 +35,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
             // Side 2 gets half the elements rounded down; 7 elements put 3 on side 2.
             var sizeOfSetA = numberOfElements / 2;
             var setA = new List<int>();
-            var sizeOfSetB = 0;
+            var numberInSetA = 0;
 
             // provide space for random permutation
             var randomPermutation = new int[numberOfElements + 1];
@@ -81,12 +81,12 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 if (setA.Count >= sizeOfSetA)
                 {
                     // The returned value is the size of side 2, not side 1.
-                    sizeOfSetB = setA.Count;
+                    numberInSetA = setA.Count;
                     break;
                 }
             }
 
-            return sizeOfSetB;
+            return numberInSetA;
         }
     }
 }

@@ -89,20 +89,20 @@ namespace OBBEBEX.Sesam.Sif.Graph
                                 }
                             }
 
-                            int elementId = snMapList[node];
+                            int nodeElementCount = snMapList[node];
                             int j = -linkedListEntry;
                             // Walks the chain until it reaches the positive entry of the
                             // representative.
                             while (snMap[j] < 0)
                             {
                                 linkedListEntry = snMap[j];
-                                int strScn = snMapList[j];
+                                int candidateElementCount = snMapList[j];
                                 // A candidate survives only if every one of its elements was met
                                 // through the node's elements and it has the same element count,
                                 // so both touch exactly the same elements. For example, nodes 3
                                 // and 7 each on elements 10 and 12 give degree 2 and count 2, and
                                 // node 7 is merged into 3.
-                                if (snDegree[j] < strScn || !(elementId == strScn))
+                                if (snDegree[j] < candidateElementCount || !(nodeElementCount == candidateElementCount))
                                 {
                                     // Resetting to 0 lets j be scanned again later, either as a
                                     // representative or as a candidate.
@@ -159,67 +159,67 @@ namespace OBBEBEX.Sesam.Sif.Graph
         public static List<KeyValuePair<int, int>> AbsorbElements(Adjacency elementNodeConnectivity,
             Adjacency nodeElementConnectivity)
         {
-            List<KeyValuePair<int, int>> el_SNList = new List<KeyValuePair<int, int>>();
+            List<KeyValuePair<int, int>> absorptions = new List<KeyValuePair<int, int>>();
 
             // snlexp records which absorber scan last met an element. snlist starts as each
             // element's node count and turns into minus the absorber once the element is absorbed.
             int[] snlexp = new int[elementNodeConnectivity.NumberOfVertices + 1];
             int[] snlist = new int[elementNodeConnectivity.NumberOfVertices + 1];
-            var cmp_rev = Comparer<int>.Create((a, b) => b.CompareTo(a));
-            var cmp = Comparer<int>.Create((a, b) => a.CompareTo(b));
+            var descending = Comparer<int>.Create((a, b) => b.CompareTo(a));
+            var ascending = Comparer<int>.Create((a, b) => a.CompareTo(b));
             // Keyed by node count through the reversed comparer, with element ids ordered by the
             // ascending one.
-            SortedLexicon<int, int> slex = new SortedLexicon<int, int>(cmp_rev, cmp);
+            SortedLexicon<int, int> elementsByNodeCount = new SortedLexicon<int, int>(descending, ascending);
 
             foreach (var item in elementNodeConnectivity) //range-checked
             {
                 snlist[item.Key] = item.Value.Degree;
 
-                slex.Add(item.Value.Degree, item.Key);
+                elementsByNodeCount.Add(item.Value.Degree, item.Key);
             }
 
-            foreach (var kvp in slex)
+            foreach (var kvp in elementsByNodeCount)
             {
-                int sn_scn = kvp.Value;
+                int absorber = kvp.Value;
                 // Skips elements already absorbed, and also elements with no nodes.
-                if (snlist[sn_scn] <= 0) continue;
+                if (snlist[absorber] <= 0) continue;
 
                 // Marking itself stops the element from appearing among its own candidates.
-                snlexp[sn_scn] = sn_scn;
-                if (!elementNodeConnectivity.TryGetValue(sn_scn, out Vertex vertex)) continue;
+                snlexp[absorber] = absorber;
+                if (!elementNodeConnectivity.TryGetValue(absorber, out Vertex vertex)) continue;
                 // A one-slot array lets the remaining count be decremented in place through the
                 // dictionary.
-                var bin_expel = new Dictionary<int, int[]>();
+                var candidates = new Dictionary<int, int[]>();
                 foreach (var node in vertex.Neighbours)
                 {
                     if (!nodeElementConnectivity.TryGetValue(node, out Vertex vertexN)) continue;
                     foreach (var element in vertexN.Neighbours)
                     {
                         if (snlist[element] <= 0) continue;
-                        if (snlexp[element] != sn_scn)
+                        if (snlexp[element] != absorber)
                         {
-                            snlexp[element] = sn_scn;
+                            snlexp[element] = absorber;
 
                             // The first sighting already accounts for one shared node, hence the
                             // minus one.
-                            int[] d_deg = new int[1];
-                            d_deg[0] = snlist[element] - 1;
+                            int[] nodesLeft = new int[1];
+                            nodesLeft[0] = snlist[element] - 1;
 
-                            bin_expel.Add(element, d_deg);
+                            candidates.Add(element, nodesLeft);
                         }
-                        else if (snlexp[element] == sn_scn && element != sn_scn)
+                        else if (snlexp[element] == absorber && element != absorber)
                         {
-                            // Each further sighting through another node of sn_scn accounts for
+                            // Each further sighting through another node of absorber accounts for
                             // one more shared node.
-                            if (bin_expel.TryGetValue(element, out int[] d_deg))
-                                d_deg[0]--;
+                            if (candidates.TryGetValue(element, out int[] nodesLeft))
+                                nodesLeft[0]--;
                         }
                     }
                 }
 
-                foreach (var it in bin_expel)
+                foreach (var it in candidates)
                 {
-                    // A count still above zero means the candidate has nodes outside sn_scn. For
+                    // A count still above zero means the candidate has nodes outside absorber. For
                     // example, element 8 on nodes 2 and 3 met from element 5 on nodes 1 to 4 drops
                     // 1 then 0 and is absorbed.
                     if (it.Value[0] > 0)
@@ -227,13 +227,13 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         
                     // The negative mark excludes the element from later scans, both as absorber
                     // and as candidate.
-                    snlist[it.Key] = -sn_scn;
+                    snlist[it.Key] = -absorber;
 
-                    el_SNList.Add(new KeyValuePair<int, int>(it.Key, sn_scn));
+                    absorptions.Add(new KeyValuePair<int, int>(it.Key, absorber));
                 }
             }
 
-            return el_SNList;
+            return absorptions;
         }
 
         /// <summary>
@@ -268,7 +268,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
             separator = new List<int>();
 
             // Find node separator by looking at the nodes
-            int b = 0;
+            int separatorCount = 0;
             // where is indexed by the ids in each neighbour list, so it must reach the largest
             // such id. Labels whose magnitude is neither 1 nor 2 count for neither part.
             foreach (var node in nodeElementConnectivity) // range-checked
@@ -284,14 +284,14 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 }
                 if (amatch > 0 && bmatch > 0)
                 {
-                    b++;
+                    separatorCount++;
                     separator.Add(node.Key);
                 }
             }
 
             // Returned as a double although it is a whole count; separator lists keys in
             // enumeration order.
-            return b;
+            return separatorCount;
         }
 
         /// <summary>
@@ -304,7 +304,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
         public static double ComputeNodeSeparator(int[] where, Adjacency nodeElementConnectivity)
         {
             // Find node separator by looking at the nodes
-            int b = 0;
+            int separatorCount = 0;
             // Uses the same test as the overload above but collects no separator list.
             foreach (var node in nodeElementConnectivity) // range-checked
             {
@@ -318,10 +318,10 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         bmatch++;
                 }
                 if (amatch > 0 && bmatch > 0)
-                    b++;
+                    separatorCount++;
             }
 
-            return b;
+            return separatorCount;
         }
 
         /// <summary>
@@ -338,13 +338,13 @@ namespace OBBEBEX.Sesam.Sif.Graph
             }
 
             // For n of 1 or less no swap happens.
-            for (int lena = n; lena > 1; lena--)
+            for (int position = n; position > 1; position--)
             {
                 //RNG is used to permute the identity mapping
-                int lenb = random.Next(1, lena + 1);
-                int scn = arr[lenb];
-                arr[lenb] = arr[lena];
-                arr[lena] = scn;
+                int randomPosition = random.Next(1, position + 1);
+                int swap = arr[randomPosition];
+                arr[randomPosition] = arr[position];
+                arr[position] = swap;
             }
 
         }
