@@ -16,11 +16,11 @@ namespace OBBEBEX.Sesam.Sif.Graph
         public static Ordering ComputeASloanOrdering(ref AdjacencyStructure aFullGraph)
         {
             // Only the first end of the pseudo-diameter is used; the other is discarded.
-            GraphAlgorithms.FindAPseudoDiameterInAGraph(out var s, out _, ref aFullGraph);
+            GraphAlgorithms.FindAPseudoDiameterInAGraph(out var startNode, out _, ref aFullGraph);
 
-            var T = aFullGraph.BuildRootedLevelStructure(s);
+            var rootedLevelStructure = aFullGraph.BuildRootedLevelStructure(startNode);
 
-            return SLN(s, ref T, ref aFullGraph);
+            return SLN(startNode, ref rootedLevelStructure, ref aFullGraph);
         }
 
         //// Profile and wavefront reduction algorithms of SLOAN
@@ -35,41 +35,41 @@ namespace OBBEBEX.Sesam.Sif.Graph
             // position.
             var permOfLevelStruct = new Ordering(aFullGraph.NumberOfVertices);
 
-            var sumPriorityValue = 0;
+            var lastPosition = 0;
 
             //// Note: If there are multiple nodes at a level, the node at the head of the queue will have priority!
 
-            var currentNode = new Int32[aFullGraph.NumberOfVertices + 1];
+            var candidates = new Int32[aFullGraph.NumberOfVertices + 1];
 
-            currentNode[0] = -1;
+            candidates[0] = -1;
 
             ////------------------------------------------------------------------
 
-            var recentlyNumbered = aRootedLevelsStructure.GetNumberOfLevels();
+            var levelBaseValue = aRootedLevelsStructure.GetNumberOfLevels();
 
             // The k-th level enumerated (counting from 1) gets base value GetNumberOfLevels() - k,
             // and each vertex starts at that base minus twice its degree. With four levels, a
             // degree-3 vertex in the second level starts at 4 - 2 - 6 = -4.
             foreach (KeyValuePair<int, List<int>> level in aRootedLevelsStructure)
             {
-                --recentlyNumbered;
+                --levelBaseValue;
 
                 foreach (var thisVertex in level.Value)
                 {
-                    permOfLevelStruct.Permutation[thisVertex] = recentlyNumbered - 2 * aFullGraph.GetDegreeOfNode(thisVertex);
+                    permOfLevelStruct.Permutation[thisVertex] = levelBaseValue - 2 * aFullGraph.GetDegreeOfNode(thisVertex);
                     permOfLevelStruct.InversePermutation[thisVertex] = -2;
-                    currentNode[thisVertex] = thisVertex;
+                    candidates[thisVertex] = thisVertex;
                 }
             }
 
             ////------------------------------------------------------------------
 
-            var idxCurrentNode = 1;
+            var numberOfCandidates = 1;
 
-            // The candidate set lives in currentNode[1..idxCurrentNode] and starts with only the
+            // The candidate set lives in candidates[1..numberOfCandidates] and starts with only the
             // start vertex. A vertex joins only when it leaves status -2, so the set never exceeds
             // NumberOfVertices entries.
-            currentNode[idxCurrentNode] = aStartNode;
+            candidates[numberOfCandidates] = aStartNode;
 
             permOfLevelStruct.InversePermutation[aStartNode] = -1;
 
@@ -78,34 +78,34 @@ namespace OBBEBEX.Sesam.Sif.Graph
 
             ////------------------------------------------------------------------
 
-            while (idxCurrentNode > 0)
+            while (numberOfCandidates > 0)
             {
                 //// find node with max priority
-                var maxPriorityValue = 1;
+                var maxPriorityIndex = 1;
 
                 // Linear scan for the largest priority; the strict comparison keeps the earliest
                 // slot on ties.
-                var maxPriority = permOfLevelStruct.Permutation[currentNode[1]];
+                var maxPriority = permOfLevelStruct.Permutation[candidates[1]];
 
-                for (var i = 2; i < idxCurrentNode + 1; i++)
+                for (var i = 2; i < numberOfCandidates + 1; i++)
                 {
-                    var priority = permOfLevelStruct.Permutation[currentNode[i]];
+                    var priority = permOfLevelStruct.Permutation[candidates[i]];
 
                     if (priority <= maxPriority) continue;
 
-                    maxPriorityValue = i;
+                    maxPriorityIndex = i;
 
                     maxPriority = priority;
                 }
 
-                var nodeAtMaxPriority = currentNode[maxPriorityValue];
+                var nodeAtMaxPriority = candidates[maxPriorityIndex];
 
                 // The last candidate fills the chosen slot, so the set stays contiguous.
-                currentNode[maxPriorityValue] = currentNode[idxCurrentNode];
+                candidates[maxPriorityIndex] = candidates[numberOfCandidates];
 
                 //// Remove the highest priority node from the set and number it
 
-                --idxCurrentNode;
+                --numberOfCandidates;
 
                 // A vertex picked while still -1 has no numbered neighbour yet. Each of its
                 // neighbours gains 2, and any that are not yet candidates join the set.
@@ -118,15 +118,15 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         if (permOfLevelStruct.InversePermutation[thisNeighbour] == -2)
                         {
                             //// Inactive node
-                            ++idxCurrentNode;
-                            currentNode[idxCurrentNode] = thisNeighbour;
+                            ++numberOfCandidates;
+                            candidates[numberOfCandidates] = thisNeighbour;
                             permOfLevelStruct.InversePermutation[thisNeighbour] = -1;  //// Active node
                         }
                     }
                 }
 
                 // Positions are handed out in selection order: 1, 2, 3 and so on.
-                permOfLevelStruct.InversePermutation[nodeAtMaxPriority] = sumPriorityValue = sumPriorityValue + 1;
+                permOfLevelStruct.InversePermutation[nodeAtMaxPriority] = lastPosition = lastPosition + 1;
 
                 //// Update the priority of the remaining set
 
@@ -146,9 +146,9 @@ namespace OBBEBEX.Sesam.Sif.Graph
 
                         if (permOfLevelStruct.InversePermutation[secondNeighbour] != -2) continue;
 
-                        ++idxCurrentNode;
+                        ++numberOfCandidates;
 
-                        currentNode[idxCurrentNode] = secondNeighbour;
+                        candidates[numberOfCandidates] = secondNeighbour;
 
                         permOfLevelStruct.InversePermutation[secondNeighbour] = -1;  //// Active node
                     }
