@@ -307,7 +307,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
 	        LinkedList<ISifIndex> edgeList = new LinkedList<ISifIndex>();
 	        // Holds the edge added most recently. New edges are inserted right after it, so the
 	        // list keeps the order in which edges were found.
-	        LinkedListNode<ISifIndex> sifIndex = null;
+	        LinkedListNode<ISifIndex> lastEdgeNode = null;
 	        foreach (KeyValuePair<int, Vertex> element in elementNodeConnectivity)
 	        {
 		        if (element.Value.Neighbours.Count <= 2)
@@ -329,23 +329,23 @@ namespace OBBEBEX.Sesam.Sif.Graph
 
 			        ISifIndex edgeCoordinate = SifIndexFactory.Create(firstNode, secondNodeIndex);
 
-			        if (sifIndex == null) // add first end node
+			        if (lastEdgeNode == null) // add first end node
 			        {
-				        sifIndex = new LinkedListNode<ISifIndex>(edgeCoordinate);
-				        edgeList.AddFirst(sifIndex);
+				        lastEdgeNode = new LinkedListNode<ISifIndex>(edgeCoordinate);
+				        edgeList.AddFirst(lastEdgeNode);
 			        }
 			        else
 			        {
 				        LinkedListNode<ISifIndex> edgeNode = new LinkedListNode<ISifIndex>(edgeCoordinate);
 
 				        // An edge that ends at secondNode is moved to the head. Insertion still
-				        // goes on after it, because sifIndex now points at it.
+				        // goes on after it, because lastEdgeNode now points at it.
 				        if (edgeNode.Value.SecndIndex == secondNode)
 					        edgeList.AddFirst(edgeNode);
 				        else
-					        edgeList.AddAfter(sifIndex, edgeNode);
+					        edgeList.AddAfter(lastEdgeNode, edgeNode);
 
-				        sifIndex = edgeNode;
+				        lastEdgeNode = edgeNode;
 			        }
 		        }
 	        }
@@ -362,7 +362,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
 	        SortedDictionary<ISifIndex, Colours> edgeColour)
         {
 	        LinkedList<ISifIndex> edgeList = new LinkedList<ISifIndex>();
-	        LinkedListNode<ISifIndex> sifIndex = null;
+	        LinkedListNode<ISifIndex> lastEdgeNode = null;
 	        foreach (KeyValuePair<int, Vertex> element in elementNodeConnectivity)
 	        {
 		        if (element.Value.Neighbours.Count <= 2)
@@ -383,17 +383,17 @@ namespace OBBEBEX.Sesam.Sif.Graph
 
 			        ISifIndex edgeCoordinate = SifIndexFactory.Create(firstNode, secondNode);
 
-			        if (sifIndex == null) // add first end node
+			        if (lastEdgeNode == null) // add first end node
 			        {
-				        sifIndex = new LinkedListNode<ISifIndex>(edgeCoordinate);
-				        edgeList.AddFirst(sifIndex);
+				        lastEdgeNode = new LinkedListNode<ISifIndex>(edgeCoordinate);
+				        edgeList.AddFirst(lastEdgeNode);
 			        }
 			        else
 			        {
 				        LinkedListNode<ISifIndex> edgeNode = new LinkedListNode<ISifIndex>(edgeCoordinate);
-				        edgeList.AddAfter(sifIndex, edgeNode);
+				        edgeList.AddAfter(lastEdgeNode, edgeNode);
 
-				        sifIndex = edgeNode;
+				        lastEdgeNode = edgeNode;
 			        }
 		        }
 	        }
@@ -757,11 +757,11 @@ namespace OBBEBEX.Sesam.Sif.Graph
 				        continue;
 
 			        parent[u] = vertex.Index;
-			        if (nodeElementConnectivity.TryGetValue(u, out var uib))
+			        if (nodeElementConnectivity.TryGetValue(u, out var uConnectedVertex))
 			        {
 				        // The recursion goes as deep as the longest path, so very large meshes can
 				        // use a lot of stack.
-				        DepthFirstSearchVisitClr(uib, ref numberOfVisitedVertices, elementNodeConnectivity, nodeElementConnectivity, colour, parent);
+				        DepthFirstSearchVisitClr(uConnectedVertex, ref numberOfVisitedVertices, elementNodeConnectivity, nodeElementConnectivity, colour, parent);
 			        }
 		        }
 	        }
@@ -790,7 +790,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
 	        // All arrays are 1-based. Index 0 catches writes for the root, whose parent is 0.
 	        int[] fchild = new int[anOrdering.NumberOfVertices + 1];          // the most recent child of the node
 	        int[] prevnbr = new int[anOrdering.NumberOfVertices + 1];         // traversing neighborsets
-	        int[] vweight = new int[anOrdering.NumberOfVertices + 1];         // set representatives used for path compression
+	        int[] setParent = new int[anOrdering.NumberOfVertices + 1];       // set representatives used for path compression
 	        int[] level = new int[anOrdering.NumberOfVertices + 1];           // level in the elimination tree
 	        int[] nchild = new int[anOrdering.NumberOfVertices + 1];          // number of children a node has
 	        int[] firstd = new int[anOrdering.NumberOfVertices + 1];          // the first descendent a node has.
@@ -804,7 +804,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
 	        {
 		        // The diagonal entry counts 1 in every row.
 		        factorCounts.rowCounts[node] = 1;            // all pivots need one (for itself)
-		        vweight[node] = node;                  // needed for traversing reaches
+		        setParent[node] = node;                // needed for traversing reaches
 		        level[node] = level[anOrdering.Parent[node]] + 1; // is needed to optimize symbfct
 		        firstd[node] = node;                 // needed for augmenting reaches
 	        }
@@ -825,7 +825,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
 	        // "Count" contribution of row "node" in "The Computer Solution of Sparse Linear
 	        // Systems of Equations", by J.R. Gilbert, C. Moler, and R. Schreiber, SIAM
 	        // J. Matrix Anal. Appl., to appear, as Chapter 5.
-	        int uLevel = 0;
+	        int representative = 0;
 	        for (int node = 1; node < numberOfNodes + 1; node++)
 	        {
 		        int root = 0;
@@ -866,15 +866,15 @@ namespace OBBEBEX.Sesam.Sif.Graph
 						        // "reach(uperm,lperm) intersect path(parent(lperm),root)."
 						        // Instead of finding/intersecting these sets, we
 						        // augment path(parent(lperm),root).
-						        int p1 = pnbr, p2 = vweight[p1], gg = vweight[p2];
+						        int p1 = pnbr, p2 = setParent[p1], gg = setParent[p2];
 						        // Finds the set representative by path halving. Each step points
 						        // p1 at its grandparent until the representative points to itself.
 						        while (gg != p2)
 						        {
-							        vweight[p1] = gg;
+							        setParent[p1] = gg;
 							        p1 = gg;
-							        p2 = vweight[p1];
-							        gg = vweight[p2];
+							        p2 = setParent[p1];
+							        gg = setParent[p2];
 						        }
 						        // Only the part of the path above the representative gg is new, so
 						        // just level[node] - level[gg] is added.
@@ -902,11 +902,11 @@ namespace OBBEBEX.Sesam.Sif.Graph
 		        // postorder, stays, and node joins its set.
 		        if (root == 1 || nchild[node] >= 2)
 		        {
-			        uLevel = node;
+			        representative = node;
 		        }
 
 		        // Links node's set to its parent for later path halving.
-		        vweight[uLevel] = pp;
+		        setParent[representative] = pp;
 	        }
 
 	        // The total is the sum of all row counts, diagonal entries included.
