@@ -282,9 +282,9 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         // Permutation 0 means the vertex was taken off its degree list and still
                         // needs a new degree. Any other value means it is listed, already refiled
                         // or held back.
-                        var parentValue = aMinimumDegreeOrdering.Permutation[uvadj];
+                        var listLink = aMinimumDegreeOrdering.Permutation[uvadj];
 
-                        if (parentValue == 0)
+                        if (listLink == 0)
                         {
                             var thisInversePermutationValue = aMinimumDegreeOrdering.InversePermutation[uvadj];
                             // InversePermutation 2 means UpdateTheElementGraph kept exactly one
@@ -405,12 +405,12 @@ namespace OBBEBEX.Sesam.Sif.Graph
                     {
                         //// the node has earlier been included in the adjacency
                         //// jump to the next neighbor
-                        var parentValue = aMinimumDegreeOrdering.Permutation[jAdjNode];
+                        var listLink = aMinimumDegreeOrdering.Permutation[jAdjNode];
                         // A seen vertex that is listed already needs nothing more. One still
                         // waiting is either merged below or else flagged -LargestInteger. The
                         // update passes then skip it, and it stays off the degree lists until a
                         // later UpdateTheElementGraph resets it to 0.
-                        if (parentValue != 0) continue;
+                        if (listLink != 0) continue;
 
                         //// should not have parent value but principal adjacency vertex
                         //// so marked to be updated later, and no point try later if found now
@@ -434,7 +434,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         }
 
                         //// try to detect the indistinguishable node
-                        if (parentValue == 0) aMinimumDegreeOrdering.Permutation[jAdjNode] = -LargestInteger;
+                        if (listLink == 0) aMinimumDegreeOrdering.Permutation[jAdjNode] = -LargestInteger;
                     }
                 }
 
@@ -594,14 +594,14 @@ namespace OBBEBEX.Sesam.Sif.Graph
             // newXadjMDNode is the write cursor and lastArc is the last slot of the stretch being
             // written; in the first pass the cursor never passes the read position because only
             // surviving entries are kept.
-            var xPointerAMinimumDegreeNode = xadj[mdnode];
-            var xPointerAMinimumDegreeNodePlus1 = xadj[mdnode + 1] - 1;
+            var firstArcOfMdnode = xadj[mdnode];
+            var lastArcOfMdnode = xadj[mdnode + 1] - 1;
             var vertexToList = 0;
-            var newXadjMDNode = xPointerAMinimumDegreeNode;
-            var lastArc = xPointerAMinimumDegreeNodePlus1;
+            var newXadjMDNode = firstArcOfMdnode;
+            var lastArc = lastArcOfMdnode;
 
             //// from arc to last arc loop of the traversal of the node matrix
-            for (var thisArc = xPointerAMinimumDegreeNode; thisArc <= xPointerAMinimumDegreeNodePlus1; thisArc++)
+            for (var thisArc = firstArcOfMdnode; thisArc <= lastArcOfMdnode; thisArc++)
             {
                 // The marks set here with tag cover mdnode, its neighbours and later the merged
                 // boundary; the final loop uses them to strip these entries from each neighbour's
@@ -688,10 +688,10 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         if (newXadjMDNode >= lastArc)
                         {
                             //// xadj overflow, use old one, beware tightened
-                            var mvDegreeRef = -adj[lastArc];
-                            structureNode = mvDegreeRef;
-                            newXadjMDNode = xadj[mvDegreeRef];
-                            lastArc = xadj[mvDegreeRef + 1] - 1;
+                            var linkedElement = -adj[lastArc];
+                            structureNode = linkedElement;
+                            newXadjMDNode = xadj[linkedElement];
+                            lastArc = xadj[linkedElement + 1] - 1;
                         }
                         else
                         {
@@ -740,7 +740,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 // Permutation of a boundary vertex: 0 means it is already off its list, and
                 // -LargestInteger means held back or absorbed. Any other value is a list link,
                 // undone below.
-                var degree = aMinimumDegreeOrdering.Permutation[jAdjNode];
+                var predecessor = aMinimumDegreeOrdering.Permutation[jAdjNode];
 
                 //// adjacent structure jAdjNode is tagged dead, confused about which to walk
                 //// jump ahead but this logic is breaking my brain...
@@ -748,24 +748,24 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 //// should we only want two adjacent nodes in the structure?
                 //// so it looks like the structure is complete...
                 //// if we complete the struture, then there is unfinished node
-                if (!(degree == 0 || degree == -LargestInteger))
+                if (!(predecessor == 0 || predecessor == -LargestInteger))
                 {
                     //// after all that, need to jump
                     //// about to remove variable node, detect it if it is in list of elements
                     //// by removing inverse pointer to parent
-                    var invParent = aMinimumDegreeOrdering.InversePermutation[jAdjNode];
+                    var successor = aMinimumDegreeOrdering.InversePermutation[jAdjNode];
                     // Unlinks the vertex from its doubly linked degree list. The successor's back
                     // link takes the predecessor, and the predecessor's forward link takes the
                     // successor. When the vertex was the head (Permutation -d), list d now starts
                     // at its successor.
-                    if (invParent > 0) aMinimumDegreeOrdering.Permutation[invParent] = degree;
+                    if (successor > 0) aMinimumDegreeOrdering.Permutation[successor] = predecessor;
 
                     //// update this nodes inverse permutation to include the parent of the node
-                    if (degree > 0) aMinimumDegreeOrdering.InversePermutation[degree] = invParent;
+                    if (predecessor > 0) aMinimumDegreeOrdering.InversePermutation[predecessor] = successor;
 
                     //// parent is a very insightful component that can help with sparse matrices...
                     //// thats so cool!
-                    if (degree < 0) aMinimumDegreeOrdering.Parent[-degree] = invParent;
+                    if (predecessor < 0) aMinimumDegreeOrdering.Parent[-predecessor] = successor;
                 }
 
                 //// traverse an element of the second boundary
@@ -864,28 +864,28 @@ namespace OBBEBEX.Sesam.Sif.Graph
             for (var thisVertex = 1; thisVertex < aMinimumDegreeOrdering.NumberOfVertices + 1; thisVertex++)
             {
                 if (aMinimumDegreeOrdering.Permutation[thisVertex] >= 1) continue;
-                var junction1 = thisVertex;
+                var chainVertex = thisVertex;
 
                 // Follows representative links until a positive value, which is the principal
                 // root.
-                while (aMinimumDegreeOrdering.Permutation[junction1] < 1)
+                while (aMinimumDegreeOrdering.Permutation[chainVertex] < 1)
                 {
-                    junction1 = -aMinimumDegreeOrdering.Permutation[junction1];
+                    chainVertex = -aMinimumDegreeOrdering.Permutation[chainVertex];
                 }
 
-                var junction2 = junction1;
+                var root = chainVertex;
                 // The root's entry counts the numbers used so far in its supernode; the vertex
                 // takes the next one and stores it negated like the others.
-                var tmp = aMinimumDegreeOrdering.Permutation[junction2] + 1;
+                var number = aMinimumDegreeOrdering.Permutation[root] + 1;
 
-                aMinimumDegreeOrdering.InversePermutation[thisVertex] = -tmp;
-                aMinimumDegreeOrdering.Permutation[junction2] = tmp;
+                aMinimumDegreeOrdering.InversePermutation[thisVertex] = -number;
+                aMinimumDegreeOrdering.Permutation[root] = number;
 
-                junction1 = thisVertex;
+                chainVertex = thisVertex;
 
                 while (true)
                 {
-                    var nextNode = -aMinimumDegreeOrdering.Permutation[junction1];
+                    var nextNode = -aMinimumDegreeOrdering.Permutation[chainVertex];
 
                     if (nextNode <= 0)
                     {
@@ -893,8 +893,8 @@ namespace OBBEBEX.Sesam.Sif.Graph
                     }
 
                     // Path compression: every vertex on the chain now points straight at the root.
-                    aMinimumDegreeOrdering.Permutation[junction1] = -junction2;
-                    junction1 = nextNode;
+                    aMinimumDegreeOrdering.Permutation[chainVertex] = -root;
+                    chainVertex = nextNode;
                 }
             }
 
@@ -902,9 +902,9 @@ namespace OBBEBEX.Sesam.Sif.Graph
             // as the inverse.
             for (var thisVertex = 1; thisVertex < aMinimumDegreeOrdering.NumberOfVertices + 1; thisVertex++)
             {
-                var negativeTemporaryValue = -aMinimumDegreeOrdering.InversePermutation[thisVertex];
-                aMinimumDegreeOrdering.InversePermutation[thisVertex] = negativeTemporaryValue;
-                aMinimumDegreeOrdering.Permutation[negativeTemporaryValue] = thisVertex;
+                var position = -aMinimumDegreeOrdering.InversePermutation[thisVertex];
+                aMinimumDegreeOrdering.InversePermutation[thisVertex] = position;
+                aMinimumDegreeOrdering.Permutation[position] = thisVertex;
             }
         }
 
@@ -922,13 +922,13 @@ namespace OBBEBEX.Sesam.Sif.Graph
 
             while (isolatedNode > 0)
             {
-                var tmp = isolatedNode;
-                isolatedNode = aMinimumDegreeOrdering.InversePermutation[tmp];
+                var node = isolatedNode;
+                isolatedNode = aMinimumDegreeOrdering.InversePermutation[node];
                 // LargestInteger marks the vertex finished for every later tag test.
-                scratch.Parent[tmp] = LargestInteger;
+                scratch.Parent[node] = LargestInteger;
 
                 //// make a negative degree for value for isolated nodes
-                aMinimumDegreeOrdering.InversePermutation[tmp] = -numberedNodes;
+                aMinimumDegreeOrdering.InversePermutation[node] = -numberedNodes;
                 numberedNodes++;
             }
 
