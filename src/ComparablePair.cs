@@ -166,30 +166,30 @@ namespace OBBEBEX.Sesam.Sif.Graph
         public int CompareTo(ComparablePair<T> other)
         {
             var firstComparison = Comparer<T>.Default.Compare(_x, other.X);
-            var secondComparison = 0;
+            var result = 0;
 
             if (firstComparison == 0)
             {
-                var isLess = Comparer<T>.Default.Compare(_y, other.Y);
-                if (isLess < 0)
+                var secondComparison = Comparer<T>.Default.Compare(_y, other.Y);
+                if (secondComparison < 0)
                 {
-                    secondComparison = -1;
+                    result = -1;
                 }
-                else if (isLess > 0)
+                else if (secondComparison > 0)
                 {
-                    secondComparison = 1;
+                    result = 1;
                 }
             }
             else if (firstComparison < 0)
             {
-                secondComparison = -1;
+                result = -1;
             }
             else if (firstComparison > 0)
             {
-                secondComparison = 1;
+                result = 1;
             }
 
-            return secondComparison;
+            return result;
         }
 
         /// <summary>

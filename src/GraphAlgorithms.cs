@@ -73,7 +73,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
 
             while (aStartEndNodeVisitedStatus)
             {
-                var noLevelsFound = true;
+                var noDeeperStartFound = true;
                 // loop through last level (until both start and end node are recognized)
                 var allLastLevelNodes = rootedLevelStructure.GetLastLevel();
 
@@ -115,7 +115,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                         oldNumberOfLevels = newNumberOfLevels;
                         aStartNode = secondaryCandidateNode;
 
-                        noLevelsFound = false;
+                        noDeeperStartFound = false;
                         break;
                     }
 
@@ -126,7 +126,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
                 }
 
                 // no further nodes were found at the inner most loop
-                if (noLevelsFound)
+                if (noDeeperStartFound)
                 {
                     aStartEndNodeVisitedStatus = false;
                 }
