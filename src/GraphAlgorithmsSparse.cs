@@ -937,10 +937,7 @@ namespace OBBEBEX.Sesam.Sif.Graph
 
 	        // Permutation is rebuilt as the exact inverse of the new InversePermutation, so the
 	        // two stay consistent.
-	        for (int j = 1; j < anOrdering.NumberOfVertices + 1; j++)
-	        {
-		        anOrdering.Permutation[anOrdering.InversePermutation[j]] = j;
-	        }
+	        anOrdering.ComputeThePermutation();
         }
 
         /// <summary>
